@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -133,9 +134,11 @@ public class MainPageTests
     public void OnlyTheAvailableMasksRaisePropertyChanged()
     {
         var changed = new List<string>();
-        settings.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+        PropertyChangedEventHandler handler = (sender, e) => changed.Add(e.PropertyName);
+        settings.PropertyChanged += handler;
 
         Open();
+        settings.PropertyChanged -= handler;
 
         Assert.Equal(new[] { "OperatorName", "LTEAvailableBandsMask", "UMTSAvailableBandsMask" }, changed);
     }
