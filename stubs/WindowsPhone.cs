@@ -264,10 +264,11 @@ namespace Microsoft.Phone.Controls
         {
             foreach (var child in xaml.Elements())
             {
-                var element = Create(child.Name.LocalName.Contains('.') ? child.Elements().First() : child);
-                if (child.Name.LocalName.Contains('.'))
+                var property = child.Name.LocalName.Split('.');
+                var element = Create(property.Length > 1 ? child.Elements().First() : child);
+                if (property.Length > 1)
                 {
-                    target.GetType().GetProperty(child.Name.LocalName.Split('.')[1]).SetValue(target, element);
+                    target.GetType().GetProperty(property[1]).SetValue(target, element);
                 }
                 else if (target is ApplicationBar)
                 {
