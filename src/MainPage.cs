@@ -82,9 +82,16 @@ namespace Nokia.FTD.Views
 
         private async void UpdateOperatorName()
         {
-            var ftdCell = FtdCellularBridge.GetInstance();
-            var settings = SettingsModel.GetInstance();
-            settings.OperatorName = await ftdCell.GetOperatorNameAsync();
+            try
+            {
+                var ftdCell = FtdCellularBridge.GetInstance();
+                var settings = SettingsModel.GetInstance();
+                settings.OperatorName = await ftdCell.GetOperatorNameAsync();
+            }
+            catch (Exception e)
+            {
+                Debug.WriteLine("Failed to get operator name: " + e);
+            }
         }
 
         /// <summary>

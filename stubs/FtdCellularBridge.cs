@@ -48,7 +48,7 @@ namespace Nokia.FTD
 
         public Task<string> GetOperatorNameAsync()
         {
-            return Task.FromResult(OperatorName);
+            return Task.FromResult(OperatorName ?? throw new KeyNotFoundException("operator name"));
         }
 
         public Task GetGroupsAsync()

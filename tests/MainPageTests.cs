@@ -60,6 +60,17 @@ public class MainPageTests
         Assert.False(page.NavigationService.CanGoBack);
     }
 
+    [Fact]
+    public void AFailedOperatorNameReadStillOpensThePage()
+    {
+        device.OperatorName = null;
+
+        var page = Open();
+
+        Assert.Equal(new[] { "1:Serving cell", "7:Neighbour cells" }, Listed(page));
+        Assert.True(device.IsOpen);
+    }
+
     [Theory]
     [InlineData("FTD Service", "mmo-ftdapp", true)]
     [InlineData("Other Service", "mmo-ftdapp", false)]
