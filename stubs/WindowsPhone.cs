@@ -329,12 +329,8 @@ namespace Windows.System
     }
 }
 
-// Namespaces that the page imports and calls nothing from.
+// Namespaces that the generated page code imports and calls nothing from.
 namespace System.Windows.Ink { }
 namespace System.Windows.Interactivity { }
 namespace System.Windows.Media.Animation { }
-namespace System.Windows.Resources { }
-namespace System.Windows.Controls.Primitives { }
-namespace Windows.Storage { }
-namespace Windows.Phone.Storage.SharedAccess { }
 namespace FTDComponent { }
