@@ -119,16 +119,12 @@ namespace Nokia.FTD.Views
                 // masks unchanged.
                 var lockedLteBands    = await ftdCell.GetLteBandsLockedAsync();
 
-                var availableLteBandsMask = availableLteBands;
-
-                SettingsModel.GetInstance().LTEAvailableBandsMask = availableLteBandsMask;
-
-                var lockedLteBandsMask = lockedLteBands;
+                SettingsModel.GetInstance().LTEAvailableBandsMask = availableLteBands;
 
                 // Only the locked mask is assigned with events suppressed; the available mask
                 // above is set first, with events on.
                 SettingsModel.GetInstance().SuppressEvents        = true;
-                SettingsModel.GetInstance().LTELockedBandsMask    = lockedLteBandsMask;
+                SettingsModel.GetInstance().LTELockedBandsMask    = lockedLteBands;
                 SettingsModel.GetInstance().SuppressEvents        = false;
             }
             catch (Exception e)
@@ -146,14 +142,10 @@ namespace Nokia.FTD.Views
                 var availableUmtsBands = await ftdCell.GetUMTSBandsAvailableAsync();
                 var lockedUmtsBands    = await ftdCell.GetUMTSBandsLockedAsync();
 
-                var availableUmtsBandsMask = availableUmtsBands;
-
-                SettingsModel.GetInstance().UMTSAvailableBandsMask = availableUmtsBandsMask;
-
-                var lockedUmtsBandsMask = lockedUmtsBands;
+                SettingsModel.GetInstance().UMTSAvailableBandsMask = availableUmtsBands;
 
                 SettingsModel.GetInstance().SuppressEvents       = true;
-                SettingsModel.GetInstance().UMTSLockedBandsMask  = lockedUmtsBandsMask;
+                SettingsModel.GetInstance().UMTSLockedBandsMask  = lockedUmtsBands;
                 SettingsModel.GetInstance().SuppressEvents       = false;
             }
             catch (Exception e)
@@ -295,14 +287,11 @@ namespace Nokia.FTD.Views
                     {
                         // LaunchUriAsync gives false when the mmo-ftdapp: URI could not be
                         // launched.
-                        var question = await Windows.System.Launcher.LaunchUriAsync(new Uri("mmo-ftdapp:"));
-
-                        retVal = question;
+                        retVal = await Launcher.LaunchUriAsync(new Uri("mmo-ftdapp:"));
 
                         if (retVal == true)
                         {
                             System.Diagnostics.Debug.WriteLine("FieldTest app launched successfully");
-                            retVal = true;
                         }
                         else
                         {
