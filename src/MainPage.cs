@@ -32,10 +32,10 @@ namespace Nokia.FTD.Views
             UpdateOperatorName();
 
             // Settings menu navigation
-            var menu2 = this.ApplicationBar.MenuItems[0] as ApplicationBarMenuItem;
+            var settingsMenuItem = this.ApplicationBar.MenuItems[0] as ApplicationBarMenuItem;
             // This expects the XAML application bar to hold at least one menu item, the first
             // being the settings entry.
-            menu2.Click += (sender, e) => { NavigationService.Navigate(SettingsModel.SETTINGS_PAGE_URI); };
+            settingsMenuItem.Click += (sender, e) => { NavigationService.Navigate(SettingsModel.SETTINGS_PAGE_URI); };
 
             // This runs synchronously so that wmrilFtdCaps is set before the caps test below; if
             // the call throws, the stored caps value is left as it was.
