@@ -247,8 +247,8 @@ namespace Nokia.FTD.Views
             {
                 // The launch failed, so the warning is hidden, the content and app bar are shown
                 // and the groups are read again.
-                WarningGrid.Visibility = System.Windows.Visibility.Collapsed;
-                ContentGrid.Visibility = System.Windows.Visibility.Visible;
+                WarningGrid.Visibility = Visibility.Collapsed;
+                ContentGrid.Visibility = Visibility.Visible;
                 this.ApplicationBar.IsVisible = true;
                 UpdateGroups();
             }
@@ -291,27 +291,27 @@ namespace Nokia.FTD.Views
 
                         if (retVal == true)
                         {
-                            System.Diagnostics.Debug.WriteLine("FieldTest app launched successfully");
+                            Debug.WriteLine("FieldTest app launched successfully");
                         }
                         else
                         {
-                            System.Diagnostics.Debug.WriteLine("FieldTest app launch failed");
+                            Debug.WriteLine("FieldTest app launch failed");
                         }
                     }
 
                     catch (Exception ex)
                     {
-                        System.Diagnostics.Debug.WriteLine("Exception happened, error: " + ex);
+                        Debug.WriteLine("Exception happened, error: " + ex);
                     }
                 }
                 else
                 {
-                    System.Diagnostics.Debug.WriteLine("FTD3 application is not available");
+                    Debug.WriteLine("FTD3 application is not available");
                 }
             }
             else
             {
-                System.Diagnostics.Debug.WriteLine("FTD service registry read failed. FTD3 application is not available.");
+                Debug.WriteLine("FTD service registry read failed. FTD3 application is not available.");
             }
             return retVal;
         }
